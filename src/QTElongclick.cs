@@ -10,7 +10,7 @@ using UnityEngine.Events;
 /// raises onComplete. Releasing early, or leaving while held, cancels with no effect.
 /// </summary>
 [RequireComponent(typeof(Image))]
-public class QTElongclick : MonoBehaviour, IPointerDownHandler, IPointerUpHandler
+public class QTElongclick : MonoBehaviour, IPointerDownHandler, IPointerUpHandler, IPointerExitHandler
 {
     public Slider progressSlider;
     [Header("长按设置")]
@@ -302,8 +302,7 @@ public class QTElongclick : MonoBehaviour, IPointerDownHandler, IPointerUpHandle
     }
 
     /// <summary>
-    /// The class does not declare IPointerExitHandler, so the EventSystem never calls this method.
-    /// Dragging off the image does not end the hold.
+    /// Leaving the image while held cancels the hold.
     /// </summary>
     public void OnPointerExit(PointerEventData eventData)
     {

@@ -49,7 +49,7 @@ public class TitleTriggerZone
 
     public enum EffectType
     {
-        Fade,
+        FadeInOut,
         RiseFromBottom
     }
 }

@@ -176,3 +176,5 @@ public class WardrobeSystem : MonoBehaviour
         SetImageTransparency(fullOutfitImage, 0);
     }
 }
+
+public enum GarmentType { Top, Bottom }
