@@ -70,8 +70,8 @@ public class ShaderController : MonoBehaviour
 
         if (hasOtherEffects && !isPaused)
         {
-            PauseEffects();
             isPaused = true;
+            PauseEffects();
         }
         else if (!hasOtherEffects && isPaused)
         {
@@ -125,18 +125,18 @@ public class ShaderController : MonoBehaviour
     #region 事件处理
     void OnGlowToggled(bool isOn)
     {
-        userGlowEnabled = isOn; // 更新用户意愿
         if (!isPaused)
         {
+            userGlowEnabled = isOn; // 更新用户意愿
             UpdateShaderEffects();
         }
     }
 
     void OnCRTToggled(bool isOn)
     {
-        userCrtEnabled = isOn; // 更新用户意愿
         if (!isPaused)
         {
+            userCrtEnabled = isOn; // 更新用户意愿
             UpdateShaderEffects();
         }
     }

@@ -13,6 +13,8 @@ namespace UnityEngine
         internal static readonly List<Coroutine> coroutines = new List<Coroutine>();
         static readonly List<(Object obj, float at)> pendingDestroys = new List<(Object, float)>();
 
+        static double clock, unscaledClock;
+
         internal static IEnumerable<GameObject> SceneObjects() => objects.Where(o => !o.destroyed).ToList();
 
         public static GameObject Prefab(string name) => new GameObject(name, true);
@@ -23,9 +25,11 @@ namespace UnityEngine
         {
             Time.frameCount++;
             Time.unscaledDeltaTime = deltaTime;
-            Time.unscaledTime += deltaTime;
             Time.deltaTime = deltaTime * Time.timeScale;
-            Time.time += Time.deltaTime;
+            clock += Time.deltaTime;
+            unscaledClock += deltaTime;
+            Time.time = (float)clock;
+            Time.unscaledTime = (float)unscaledClock;
 
             var behaviours = SceneObjects().Where(g => g.activeInHierarchy).SelectMany(g => g.components).OfType<Behaviour>().ToList();
             foreach (var b in behaviours.Where(b => !b.started && b.awoken && b.isActiveAndEnabled && !b.destroyed))
@@ -51,8 +55,9 @@ namespace UnityEngine
 
         public static void Run(float seconds, float deltaTime = 1f / 60f)
         {
-            float end = Time.time + seconds - 1e-4f;
-            do Frame(deltaTime); while (Time.time < end);
+            // Game time; with the clock stopped (timeScale 0), unscaled time.
+            double end = unscaledClock + seconds - 1e-4, endScaled = clock + seconds - 1e-4;
+            do Frame(deltaTime); while (Time.timeScale > 0 ? clock < endScaled : unscaledClock < end);
         }
 
         public static void Reset()
@@ -63,10 +68,12 @@ namespace UnityEngine
             pendingDestroys.Clear();
             DG.Tweening.DOTween.KillAll();
             Time.time = Time.deltaTime = Time.unscaledTime = Time.unscaledDeltaTime = 0;
+            clock = unscaledClock = 0;
             Time.frameCount = 0;
             Time.timeScale = 1;
             InputSystem.InputControl.ReleaseAll();
             Graphics.lastMaterial = null;
+            Graphics.used = false;
         }
     }
 
