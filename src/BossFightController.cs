@@ -436,8 +436,8 @@ public class BossFightController : MonoBehaviour
                 // 触发正确攻击
                 OnCharmButtonClicked(correctIndex);
 
-                // 等待攻击处理完成
-                yield return new WaitUntil(() => !isProcessing);
+                // 等待攻击处理完成 (a killing blow leaves isProcessing set)
+                yield return new WaitUntil(() => !isProcessing || currentBossHealth <= 0);
 
                 // 等待一小段时间让进度条稳定
                 yield return new WaitForSeconds(0.3f);
