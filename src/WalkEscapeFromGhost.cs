@@ -169,6 +169,8 @@ public class WalkEscapeFromGhost : MonoBehaviour
 
     private void OnEnable()
     {
+        // OnDisable kills the walk loop, so a re-enable builds it again.
+        if (!ghostWalkSeq.IsActive()) InitWalkSequence();
         // The reset runs before onEnabled so listeners see the scene already at its start
         // positions with the chase armed.
         ResetGame();
@@ -500,8 +502,8 @@ public class WalkEscapeFromGhost : MonoBehaviour
         // A null camera means the conversion assumes a Screen Space Overlay canvas.
         RectTransformUtility.ScreenPointToLocalPointInRectangle(playerRect, mouseScreenPos, null, out localPoint2D);
 
-        // 计算右侧区域: 本地x坐标大于 (宽度 - 右侧区域宽度)
-        float rightAreaMinX = playerRect.rect.width * (1f - rightClickAreaRatio);
+        // 计算右侧区域: 本地x坐标大于 (宽度 - 右侧区域宽度), measured from the rect's left edge
+        float rightAreaMinX = playerRect.rect.xMin + playerRect.rect.width * (1f - rightClickAreaRatio);
         isMouseOverRightArea = localPoint2D.x > rightAreaMinX;
     }
 
@@ -707,8 +709,6 @@ public class WalkEscapeFromGhost : MonoBehaviour
 
     private void OnDisable()
     {
-        // The walk sequence is built only in Awake, so after it is killed here a later re-enable
-        // has no sequence to play.
         ghostWalkSeq.Kill();
         if (currentFlickerMaterial != null)
         {

@@ -28,7 +28,6 @@ namespace DG.Tweening
         internal Ease ease = Ease.OutQuad;
         internal bool autoKill = true, unscaled, active = true, playing = true, complete, setUp, relative;
         internal float elapsed;
-        internal readonly int createdFrame = Time.frameCount;
         internal Sequence owner;
         internal TweenCallback onComplete, onUpdate;
 
@@ -59,7 +58,7 @@ namespace DG.Tweening
 
         internal void Tick(float scaled, float unscaledDelta)
         {
-            if (!active || !playing || complete || createdFrame == Time.frameCount) return;
+            if (!active || !playing || complete) return;
             if (target is Object o && o == null || !(link is null) && link == null) { Kill(); return; }
             elapsed += unscaled ? unscaledDelta : scaled;
             bool done = loops >= 0 && elapsed >= FullDuration - 1e-5f;

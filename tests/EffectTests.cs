@@ -58,7 +58,6 @@ public class FadeEffectTests : SceneTest
         image.color = new Color(1, 1, 1, 0);
         Add<ImageFlash>(image.gameObject, ("spriteImage", other));
         Load();
-        Host.Frame();
 
         Host.Run(0.25f);
         Assert.True(image.color.a > 0.9f);
@@ -144,7 +143,6 @@ public class MotionEffectTests : SceneTest
     {
         var cursor = Add<DiaCursorTik>(Ui("Cursor", y: 10), ("jumpHeight", 20f));
         Load();
-        Host.Frame();
 
         Host.Run(1f);
         Assert.Equal(30f, cursor.transform.position.y, 2);
@@ -162,7 +160,6 @@ public class MotionEffectTests : SceneTest
         var idle = Add<Image>(Ui("Idle", y: 5));
         Add<TitleRabbitMove>(idle.gameObject);
         Load();
-        Host.Frame();
 
         Host.Run(0.5f);
         Assert.Equal(50f, image.rectTransform.anchoredPosition.y, 0);
@@ -180,7 +177,6 @@ public class MotionEffectTests : SceneTest
         var image = Add<Image>(Ui("Circle"));
         Add<RotateTitleCircle>(Ui("Rotator"), ("image", image), ("rotationSpeed", 90f));
         Load();
-        Host.Frame();
 
         Host.Run(1f);
         Assert.Equal(90f, image.transform.localEulerAngles.z, 0);
@@ -264,7 +260,6 @@ public class MotionEffectTests : SceneTest
         var rect = button.GetComponent<RectTransform>();
         var clicked = Count(button.onClickSuccess);
         Load();
-        Host.Frame();
 
         Host.Run(1f);
         Assert.Equal(-100f, rect.anchoredPosition.x, 1);
