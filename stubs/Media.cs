@@ -16,7 +16,6 @@ namespace UnityEngine
             .Select(g => g.GetComponent<Camera>()).FirstOrDefault(c => c != null && c.enabled);
         public DepthTextureMode depthTextureMode { get; set; }
         public Vector3 ScreenToWorldPoint(Vector3 p) => p;
-        public Vector3 WorldToScreenPoint(Vector3 p) => p;
     }
 
     public static class RectTransformUtility

@@ -15,7 +15,7 @@ namespace Steamworks
         public override string ToString() => m_AppId.ToString();
     }
 
-    public enum EOverlayToStoreFlag { k_EOverlayToStoreFlag_None, k_EOverlayToStoreFlag_AddToCart, k_EOverlayToStoreFlag_AddToCartAndShow }
+    public enum EOverlayToStoreFlag { k_EOverlayToStoreFlag_AddToCartAndShow = 2 }
 
     public static class SteamUserStats
     {

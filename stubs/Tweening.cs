@@ -13,7 +13,7 @@ namespace DG.Tweening
     public delegate T DOGetter<out T>();
     public delegate void DOSetter<in T>(T pNewValue);
 
-    public enum Ease { Linear, InSine, OutSine, InOutSine, InQuad, OutQuad, InOutQuad, OutExpo, InBack, OutBack, Flash, OutFlash }
+    public enum Ease { Linear, OutSine, InOutSine, InQuad, OutQuad, InOutQuad, OutExpo, InBack, OutBack, Flash, OutFlash }
     public enum LoopType { Restart, Yoyo }
     public enum RotateMode { Fast, LocalAxisAdd }
     public enum ShakeRandomnessMode { Full, Harmonic }
@@ -287,7 +287,6 @@ namespace DG.Tweening
             switch (ease)
             {
                 case Ease.Linear: return t;
-                case Ease.InSine: return 1 - MathF.Cos(t * MathF.PI / 2);
                 case Ease.OutSine: return MathF.Sin(t * MathF.PI / 2);
                 case Ease.InOutSine: return -(MathF.Cos(MathF.PI * t) - 1) / 2;
                 case Ease.InQuad: return t * t;
