@@ -146,6 +146,8 @@ public class WalkTitleScene : MonoBehaviour
 
     private void OnEnable()
     {
+        // OnDisable kills the walk loop, so a re-enable builds it again (Start builds the first).
+        if (titleWalkSequence != null && !titleWalkSequence.IsActive()) InitializeTitleWalkSequence();
         if (!titleHasPlayedEntryAnimation && titleBackgroundBoundary != null)
         {
             StartCoroutine(PlayTitleEntryAnimation());
@@ -412,18 +414,20 @@ public class WalkTitleScene : MonoBehaviour
         float newX = Mathf.Lerp(currentPos.x, targetX, t);
         Vector3 newWorldPos = titleBackgroundBoundary.TransformPoint(new Vector3(newX, currentPos.y, 0));
         transform.position = new Vector3(newWorldPos.x, transform.position.y, transform.position.z);
+        // The step is in the boundary's local units; the scenery moves in world units.
+        float stepScale = titleBackgroundBoundary.lossyScale.x;
         
         if (titleForeground != null)
         {
             // Scenery moves by the same step the character took, scaled by
             // titleBackgroundMoveRatio.
-            float foregroundMove = (currentPos.x - newX) * titleBackgroundMoveRatio;
+            float foregroundMove = (currentPos.x - newX) * stepScale * titleBackgroundMoveRatio;
             titleForeground.position += new Vector3(-foregroundMove, 0, 0);
         }
         
         if (titleBackground != null)
         {
-            float backgroundMove = (currentPos.x - newX) * titleBackgroundMoveRatio;
+            float backgroundMove = (currentPos.x - newX) * stepScale * titleBackgroundMoveRatio;
             titleBackground.position += new Vector3(-backgroundMove, 0, 0);
         }
         
@@ -623,10 +627,10 @@ public class WalkTitleScene : MonoBehaviour
         titleEntryMask.DOFade(0f, titleMaskFadeDuration).SetEase(Ease.OutQuad);
 
         // Converts a position given in the boundary's local units into world X. Example: width
-        // 1920, scale 0.01, start 1500 gives bgWidth 19.2 and an offset of (1500 - 9.6) * 0.01,
-        // about 14.9 world units right of the boundary's pivot.
+        // 2400, scale 0.01, start 1500 gives an offset of (1500 - 1200) * 0.01, 3 world units
+        // right of the boundary's pivot.
         float bgScale = titleBackgroundBoundary.lossyScale.x;
-        float bgWidth = titleBackgroundBoundary.rect.width * bgScale;
+        float bgWidth = titleBackgroundBoundary.rect.width;
         float startWorldXFromBackground = titleBackgroundBoundary.position.x + (titleStartXInBackground - bgWidth / 2f) * bgScale;
 
         // 初始摆放

@@ -190,6 +190,8 @@ public class PlayerWalkController : MonoBehaviour
 
     void OnEnable()
     {
+        // OnDisable kills the walk loop, so a re-enable builds it again (Start builds the first).
+        if (walkSequence != null && !walkSequence.IsActive()) InitializeWalkSequence();
         // The entry animation starts only from OnEnable. It needs backgroundBoundary, and it runs
         // at most once because hasPlayedEntryAnimation is set only when it finishes.
         if (!hasPlayedEntryAnimation && backgroundBoundary != null)
@@ -570,7 +572,7 @@ public class PlayerWalkController : MonoBehaviour
             .SetEase(Ease.OutQuad);
 
         float canvasScale = backgroundBoundary.lossyScale.x;
-        float boundaryWidth = backgroundBoundary.rect.width * canvasScale;
+        float boundaryWidth = backgroundBoundary.rect.width;
         // The start X is measured from the boundary's left edge, like trigger zones. Example:
         // width 3000 at scale 0.5 with startXInBackground 1500 gives position.x + (1500 - 1500) *
         // 0.5, the boundary centre.

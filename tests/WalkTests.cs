@@ -9,17 +9,26 @@ public class WalkTests : SceneTest
     static Sprite Frame(string name) => new Sprite { name = name };
     static readonly Keyboard keys = Keyboard.current;
 
+    /// <summary>The walking scenes' canvas: scale 0.01, so 100 px are one world unit.</summary>
+    GameObject Canvas()
+    {
+        var canvas = Ui("Canvas");
+        canvas.transform.localScale = new Vector3(0.01f, 0.01f, 1f);
+        return canvas;
+    }
+
     [Fact]
     public void PlayerWalksInThenScrollsTheSceneAndFiresZones()
     {
         MainCamera();
-        var background = Ui("Background", w: 2000, h: 1000);
-        var foreground = Ui("Foreground");
+        var canvas = Canvas();
+        var background = Ui("Background", canvas, w: 2000, h: 1000);
+        var foreground = Ui("Foreground", canvas);
         var zone = new TriggerZone { zoneName = "Door", centerX = 900, width = 100 };
-        var player = Add<PlayerWalkController>(Ui("Player", w: 100, h: 200), ("backgroundBoundary", background.GetComponent<RectTransform>()),
+        var player = Add<PlayerWalkController>(Ui("Player", canvas, w: 100, h: 200), ("backgroundBoundary", background.GetComponent<RectTransform>()),
             ("foreground", foreground.transform), ("background", background.transform), ("entryMask", Add<Image>(Ui("Mask"))),
             ("idleSprite", Frame("idle")), ("walkFrame1", Frame("w1")), ("walkFrame2", Frame("w2")), ("walkFrame3", Frame("w3")), ("walkFrame4", Frame("w4")),
-            ("footstepSound1", Clip(Globals.sound_stepcastle)), ("moveSpeed", 100f), ("walkInDuration", 1f), ("maskFadeDuration", 0.5f),
+            ("footstepSound1", Clip(Globals.sound_stepcastle)), ("moveSpeed", 1f), ("walkInDuration", 1f), ("maskFadeDuration", 0.5f),
             ("triggerZones", new List<TriggerZone> { zone }));
         var image = player.GetComponent<Image>();
         Load();
@@ -27,7 +36,7 @@ public class WalkTests : SceneTest
         Assert.Equal(Color.black, player.entryMask.color);
 
         Host.Run(0.35f);
-        Assert.InRange(player.transform.position.x, 300f, 500f);
+        Assert.InRange(player.transform.position.x, 4f, 5f);
         Assert.True(player.entryMask.color.a < 1f);
         Host.Run(1f);
         Assert.Equal(1, started());
@@ -35,11 +44,13 @@ public class WalkTests : SceneTest
         Assert.False(player.entryMask.gameObject.activeSelf);
         Assert.Equal(-1f, player.transform.localScale.x);
 
+        player.gameObject.SetActive(false);
+        player.gameObject.SetActive(true);
         keys.aKey.Press();
         Host.Run(0.5f);
-        Assert.Equal(50f, foreground.transform.position.x, 0);
-        Assert.Equal(40f, background.transform.position.x, 0);
-        Assert.NotEqual("idle", image.sprite.name);
+        Assert.Equal(0.5f, foreground.transform.position.x, 2);
+        Assert.Equal(0.4f, background.transform.position.x, 2);
+        Assert.Equal("w2", image.sprite.name);
         Assert.True(Logged("Play: sound_stepcastle"));
         Host.Run(0.5f);
         Assert.Equal(1, entered());
@@ -56,7 +67,7 @@ public class WalkTests : SceneTest
         Host.Run(0.1f);
         Assert.Equal(1f, player.transform.localScale.x);
         Host.Run(1f);
-        Assert.True(background.transform.position.x < left - 40f);
+        Assert.True(background.transform.position.x < left - 0.4f);
         Assert.Equal(1, entered());
         keys.rightArrowKey.Release();
 
@@ -78,7 +89,7 @@ public class WalkTests : SceneTest
         keys.aKey.Release();
         player.allowMoveLeft = true;
 
-        Mouse.current.position.Set(new Vector2(-30, 20));
+        Mouse.current.position.Set(new Vector2(-0.3f, 0.2f));
         Mouse.current.leftButton.Press();
         Host.Run(0.35f);
         Assert.Equal(-1f, player.transform.localScale.x);
@@ -156,9 +167,9 @@ public class WalkTests : SceneTest
     WalkTitleScene Title(bool autoWalk, List<TitleTriggerZone> zones, GameObject background)
     {
         MainCamera();
-        var title = Add<WalkTitleScene>(Ui("Player", w: 100, h: 200), ("titleBackgroundBoundary", background.GetComponent<RectTransform>()),
-            ("titleForeground", Ui("Foreground").transform), ("titleBackground", background.transform), ("titleEntryMask", Add<Image>(Ui("Mask"))),
-            ("titleIdleSprite", Frame("idle")), ("titleWalkFrames", new[] { Frame("w1"), Frame("w2") }), ("titleMoveSpeed", 100f), ("autoWalkSpeed", 100f),
+        var title = Add<WalkTitleScene>(Ui("Player", background.transform.parent.gameObject, w: 100, h: 200), ("titleBackgroundBoundary", background.GetComponent<RectTransform>()),
+            ("titleForeground", Ui("Foreground", background.transform.parent.gameObject).transform), ("titleBackground", background.transform), ("titleEntryMask", Add<Image>(Ui("Mask"))),
+            ("titleIdleSprite", Frame("idle")), ("titleWalkFrames", new[] { Frame("w1"), Frame("w2") }), ("titleMoveSpeed", 1f), ("autoWalkSpeed", 1f),
             ("titleWalkInDuration", 1f), ("titleMaskFadeDuration", 0.5f), ("autoWalkMaskFadeDuration", 0.5f), ("titleStartXInBackground", 1100f),
             ("titleFixedWalkDuration", 1f), ("autoWalkToLeftBoundary", autoWalk), ("titleTriggerZones", zones));
         Load();
@@ -168,7 +179,7 @@ public class WalkTests : SceneTest
     [Fact]
     public void TitleSceneRevealsZonePicturesOnceAndEndsWithTheFixedWalk()
     {
-        var background = Ui("Background", w: 2000, h: 1000);
+        var background = Ui("Background", Canvas(), w: 2000, h: 1000);
         var fade = new TitleTriggerZone { titleCenterX = 950, titleWidth = 40, titleTargetObject = Ui("Fading"), titleEffectType = TitleTriggerZone.EffectType.FadeInOut };
         var rise = new TitleTriggerZone { titleCenterX = 900, titleWidth = 40, titleTargetObject = Ui("Rising", background, y: 100), titleEffectType = TitleTriggerZone.EffectType.RiseFromBottom };
         var title = Title(false, new List<TitleTriggerZone> { fade, rise }, background);
@@ -177,16 +188,20 @@ public class WalkTests : SceneTest
         Assert.False(fade.titleTargetObject.activeSelf || rise.titleTargetObject.activeSelf);
 
         Host.Run(0.35f);
-        Assert.InRange(title.transform.position.x, 50f, 100f);
+        Assert.InRange(title.transform.position.x, 0.5f, 1f);
         Host.Run(1f);
         Assert.Equal(1, started());
         Assert.Equal(Vector3.zero, title.transform.position);
 
-        Mouse.current.position.Set(new Vector2(-20, 0));
+        title.gameObject.SetActive(false);
+        title.gameObject.SetActive(true);
+        Mouse.current.position.Set(new Vector2(-0.2f, 0));
         Mouse.current.leftButton.Press();
-        Host.Run(0.45f);
+        Host.Run(0.15f);
+        Assert.Equal("w2", title.GetComponent<Image>().sprite.name);
+        Host.Run(0.3f);
         Assert.True(fade.titleTargetObject.activeSelf);
-        Assert.True(background.transform.position.x > 30f);
+        Assert.True(background.transform.position.x > 0.3f);
         Mouse.current.leftButton.Release();
         keys.leftArrowKey.Press();
         Host.Run(0.6f);
@@ -203,7 +218,11 @@ public class WalkTests : SceneTest
         Assert.Equal(new Vector3(0, 100, 0), rise.titleTargetObject.transform.localPosition);
 
         title.StartFixedWalk();
+        var (x, backgroundX) = (title.transform.position.x, background.transform.position.x);
+        Host.Frame();
+        Assert.Equal(0.8f * (title.transform.position.x - x), background.transform.position.x - backgroundX, 4);
         Host.Run(1.05f);
+        Assert.InRange((title.transform.position.x - background.transform.position.x) * 100f, -991f, -988f);
         Assert.True(title.titleEntryMask.gameObject.activeSelf);
         Assert.Equal(0, ended());
         Host.Run(0.5f);
@@ -214,19 +233,19 @@ public class WalkTests : SceneTest
     [Fact]
     public void TitleSceneAutoWalksToTheLeftBoundaryAndEnds()
     {
-        var background = Ui("Background", w: 400, h: 1000);
+        var background = Ui("Background", Canvas(), w: 400, h: 1000);
         var title = Title(true, new List<TitleTriggerZone>(), background);
         var ended = Count(title.titleOnEnd);
 
         Host.Run(1.4f);
         Assert.False(title.titleEntryMask.gameObject.activeSelf);
         Host.Run(2f);
-        Assert.InRange(background.transform.position.x, 100f, 190f);
+        Assert.InRange(background.transform.position.x, 1f, 1.9f);
         Host.Run(0.6f);
         Assert.Equal(0, ended());
         Assert.True(title.titleEntryMask.gameObject.activeSelf);
         Host.Run(0.5f);
         Assert.Equal(1, ended());
-        Assert.InRange(background.transform.position.x, 197f, 200f);
+        Assert.InRange(background.transform.position.x, 1.97f, 2f);
     }
 }
