@@ -106,7 +106,7 @@ public class CharacterMapController : MonoBehaviour, IPointerEnterHandler, IPoin
         midpointIndicator.gameObject.SetActive(true);
         midpointIndicator.transform.localScale = Vector3.zero;
         
-        Sequence scaleSequence = DOTween.Sequence();
+        Sequence scaleSequence = DOTween.Sequence().SetTarget(midpointIndicator.transform);
         scaleSequence.Append(midpointIndicator.transform.DOScale(1.2f, 0.2f));
         scaleSequence.Append(midpointIndicator.transform.DOScale(1f, 0.1f));
         scaleSequence.AppendInterval(0.5f);
@@ -143,7 +143,10 @@ public class CharacterMapController : MonoBehaviour, IPointerEnterHandler, IPoin
     
     private void OnDestroy()
     {
-        // 确保所有相关tween都被清理
-        DOTween.KillAll(this);
+        // 确保所有相关tween都被清理: only this controller's, not every tween in the game
+        jumpSequence.Kill();
+        mainCharacter.DOKill();
+        floatingMap.transform.DOKill();
+        midpointIndicator.transform.DOKill();
     }
 }

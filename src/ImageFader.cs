@@ -25,7 +25,7 @@ public class ImageFader : MonoBehaviour
         if (targetImage != null)
         {
             targetImage.gameObject.SetActive(true);
-            targetImage.DOFade(1.5f, 1);
+            targetImage.DOFade(1, 1.5f);
         }
     }
 }

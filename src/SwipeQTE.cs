@@ -85,9 +85,8 @@ public class SwipeQTE : MonoBehaviour, IPointerDownHandler, IDragHandler, IPoint
 
     public void OnPointerUp(PointerEventData eventData)
     {
-        // Releasing during the success tween kills it, so onSwipeCompleted never fires for that
-        // swipe.
-        ResetState();
+        // Releasing during the success tween leaves it to finish; its OnComplete resets.
+        if (!animationActive) ResetState();
         eventData.Use();
     }
 

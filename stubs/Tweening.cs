@@ -59,7 +59,7 @@ namespace DG.Tweening
         internal void Tick(float scaled, float unscaledDelta)
         {
             if (!active || !playing || complete) return;
-            if (target is Object o && o == null || !(link is null) && link == null) { Kill(); return; }
+            if (target is Object o && o == null || !(link is null) && link == null) { this.Kill(); return; }
             elapsed += unscaled ? unscaledDelta : scaled;
             bool done = loops >= 0 && elapsed >= FullDuration - 1e-5f;
             if (done) elapsed = FullDuration;
@@ -77,33 +77,10 @@ namespace DG.Tweening
             complete = true;
             playing = false;
             completedLoops = loops;
-            if (autoKill) Kill();
+            if (autoKill) this.Kill();
             onComplete?.Invoke();
         }
 
-        public void Kill(bool complete = false)
-        {
-            if (!active) return;
-            if (complete && loops >= 0 && !this.complete)
-            {
-                Goto(FullDuration);
-                Finish();
-            }
-            active = false;
-            DOTween.tweens.Remove(this);
-        }
-
-        public void Restart()
-        {
-            if (!active) return;
-            Rewind();
-            elapsed = 0;
-            complete = false;
-            playing = true;
-        }
-        public bool IsActive() => active;
-        public bool IsPlaying() => active && playing && !complete;
-        public int CompletedLoops() => completedLoops;
         public YieldInstruction WaitForCompletion() => new TweenWait(this);
 
         sealed class TweenWait : YieldInstruction
@@ -358,11 +335,40 @@ namespace DG.Tweening
         public static T SetAutoKill<T>(this T t, bool autoKill = true) where T : Tween { t.autoKill = autoKill; return t; }
         public static T SetUpdate<T>(this T t, bool isIndependentUpdate) where T : Tween { t.unscaled = isIndependentUpdate; return t; }
         public static T SetRelative<T>(this T t, bool isRelative = true) where T : Tween { t.relative = isRelative; return t; }
+        public static T SetTarget<T>(this T t, object target) where T : Tween { t.target = target; return t; }
         public static T SetLink<T>(this T t, GameObject gameObject) where T : Tween { t.link = gameObject; return t; }
         public static T OnComplete<T>(this T t, TweenCallback action) where T : Tween { t.onComplete = action; return t; }
-        public static T Pause<T>(this T t) where T : Tween { if (t.active) t.playing = false; return t; }
-        public static T Play<T>(this T t) where T : Tween { if (t.active && !t.complete) t.playing = true; return t; }
+        public static T Pause<T>(this T t) where T : Tween { if (t != null && t.active) t.playing = false; return t; }
+        public static T Play<T>(this T t) where T : Tween { if (t != null && t.active && !t.complete) t.playing = true; return t; }
         public static T OnUpdate<T>(this T t, TweenCallback action) where T : Tween { t.onUpdate = action; return t; }
+    }
+
+    /// <summary>Control calls; as DOTween's, they do nothing (or answer false/0) on a null tween.</summary>
+    public static class TweenExtensions
+    {
+        public static void Kill(this Tween t, bool complete = false)
+        {
+            if (t == null || !t.active) return;
+            if (complete && t.loops >= 0 && !t.complete)
+            {
+                t.Goto(t.FullDuration);
+                t.Finish();
+            }
+            t.active = false;
+            DOTween.tweens.Remove(t);
+        }
+
+        public static void Restart(this Tween t)
+        {
+            if (t == null || !t.active) return;
+            t.Rewind();
+            t.elapsed = 0;
+            t.complete = false;
+            t.playing = true;
+        }
+        public static bool IsActive(this Tween t) => t != null && t.active;
+        public static bool IsPlaying(this Tween t) => t != null && t.active && t.playing && !t.complete;
+        public static int CompletedLoops(this Tween t) => t == null ? 0 : t.completedLoops;
     }
 
     public static class ShortcutExtensions

@@ -22,8 +22,8 @@ public class FadeEffectTests : SceneTest
 
         fader.FadeIn();
         Assert.True(image.gameObject.activeSelf);
-        Host.Run(1.05f);
-        Assert.True(image.color.a >= 1f);
+        Host.Run(1.55f);
+        Assert.Equal(1f, image.color.a);
     }
 
     [Fact]
@@ -188,6 +188,8 @@ public class MotionEffectTests : SceneTest
     public void SmoothBreathingGrowsAndReturnsUntilDestroyed()
     {
         var breathing = Add<SmoothBreathing>(Ui("Body"), ("scaleAmp", new Vector3(0.1f, 0, 0)), ("period", 2f));
+        var unticked = Add<SmoothBreathing>(Ui("Unticked"));
+        unticked.enabled = false;
         Load();
         Host.Frame();
 
@@ -200,8 +202,10 @@ public class MotionEffectTests : SceneTest
 
         var sequence = Get<Sequence>(breathing, "breathSequence");
         Object.Destroy(breathing.gameObject);
+        Object.Destroy(unticked.gameObject);
         Host.Frame();
         Assert.False(sequence.IsActive());
+        NoErrors();
     }
 
     [Fact]

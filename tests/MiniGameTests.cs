@@ -102,6 +102,13 @@ public class QTETests : SceneTest
         Host.Run(0.35f);
         Assert.Equal(1, done());
         Assert.False(visual.activeSelf);
+
+        swipe.OnPointerDown(Pointer(0, 0));
+        swipe.OnDrag(Pointer(80, 0));
+        Host.Run(2 / 60f);
+        swipe.OnPointerUp(Pointer(80, 0));
+        Host.Run(0.35f);
+        Assert.Equal(2, done());
     }
 }
 

@@ -1,3 +1,4 @@
+using DG.Tweening;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
@@ -288,6 +289,18 @@ public class CharacterMapTests : SceneTest
         Host.Run(0.95f);
         Assert.Equal(new Vector2(200, 0), character.anchoredPosition);
         Assert.Equal(1, finished());
+
+        var other = Add<Image>(Ui("Other"));
+        int faded = 0;
+        other.DOFade(0, 3f).OnComplete(() => faded++);
+        map.OnPointerEnter(Pointer());
+        Object.Destroy(map);
+        Host.Frame();
+        float y = character.anchoredPosition.y;
+        Host.Run(0.2f);
+        Assert.Equal(y, character.anchoredPosition.y);
+        Assert.True(other.color.a > 0.5f);
+        Assert.Equal(0, faded);
     }
 }
 
