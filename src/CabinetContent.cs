@@ -129,13 +129,16 @@ public class CabinetContent : MonoBehaviour
         // 4. 柜子图像淡出
         if (cabinetImage != null)
         {
-            cabinetImage.GetComponent<Image>().DOFade(0, 0.3f);
+            cabinetImage.GetComponent<Image>().DOFade(0, 0.3f)
+                .OnComplete(() => cabinetImage.SetActive(false));
         }
 
         // 5. 遮罩淡出
         if (_mainSystem.SharedMaskObject != null)
         {
-            _mainSystem.SharedMaskObject.GetComponent<Image>().DOFade(0, 0.25f);
+            // Hidden once clear, as after opening, so the mask does not block clicks beneath it.
+            _mainSystem.SharedMaskObject.GetComponent<Image>().DOFade(0, 0.25f)
+                .OnComplete(() => _mainSystem.SharedMaskObject.SetActive(false));
         }
 
         // 等待遮罩淡出完成

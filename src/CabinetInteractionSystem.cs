@@ -222,6 +222,9 @@ public class CabinetInteractionSystem : MonoBehaviour
         // Clicks are ignored while a routine runs, so the open and show steps cannot overlap.
         if (_isInteracting) return;
 
+        // 强制关闭当前已打开的内容, as OpenCabinetById does
+        if (_currentContent != null) CloseCurrentContent();
+
         StartCoroutine(InteractionRoutine());
     }
 

@@ -31,6 +31,7 @@ public class CameraShootingGame : MonoBehaviour
     private Material _blurMaterial;
     private bool _isClearPhase;
     private Sequence _gameLoop;
+    private Sequence _penaltySequence;
     private bool _isProcessing;
     private Color _originalBackgroundColor;
     private Camera _mainCamera;
@@ -136,8 +137,9 @@ public class CameraShootingGame : MonoBehaviour
     private void ProcessFailedShot()
     {
         // A miss shakes the button and tints the background, then fades back to the colour saved
-        // at Start.
-        DOTween.Sequence()
+        // at Start. A penalty still playing is completed first, so the next shake starts from rest.
+        _penaltySequence.Kill(true);
+        _penaltySequence = DOTween.Sequence()
             .Append(_shutterButton.transform.DOShakePosition(0.5f,
                     new Vector3(_penaltyShakeStrength, _penaltyShakeStrength * 0.6f, 0)))
             .Join(_shootingBackground.DOColor(_penaltyColor, 0.1f))

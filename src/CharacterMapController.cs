@@ -22,6 +22,7 @@ public class CharacterMapController : MonoBehaviour, IPointerEnterHandler, IPoin
     
     private Vector2 startPosition;
     private Vector2 targetPosition;
+    private Vector2 jumpStartPosition;
     private bool isMoving = false;
     private bool isMidpointTriggered = false;
     private Sequence jumpSequence;
@@ -118,6 +119,7 @@ public class CharacterMapController : MonoBehaviour, IPointerEnterHandler, IPoin
     private void StartJumpAnimation()
     {
         // Relative moves bob up and back down from wherever the character currently sits.
+        jumpStartPosition = mainCharacter.anchoredPosition;
         jumpSequence = DOTween.Sequence()
             .Append(mainCharacter.DOAnchorPosY(jumpHeight, jumpDuration).SetRelative())
             .Append(mainCharacter.DOAnchorPosY(-jumpHeight, jumpDuration).SetRelative())
@@ -130,12 +132,12 @@ public class CharacterMapController : MonoBehaviour, IPointerEnterHandler, IPoin
 
     private void StopJumpAnimation()
     {
-        // The character is snapped back to the start position, because a killed bob can leave it
-        // mid-jump.
+        // The character is snapped back to where the bob started (the start, or the target after a
+        // walk), because a killed bob can leave it mid-jump.
         if (jumpSequence != null && jumpSequence.IsActive())
         {
             jumpSequence.Kill();
-            mainCharacter.anchoredPosition = startPosition;
+            mainCharacter.anchoredPosition = jumpStartPosition;
             floatingMap.transform.localScale = Vector3.zero;
         }
     }

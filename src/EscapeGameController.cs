@@ -202,6 +202,8 @@ public class EscapeGameController : MonoBehaviour
     void StartButtonPulseEffect()
     {
         Image buttonImage = escapeButton.GetComponent<Image>();
+        // GameOver kills the pulse mid-fade, so each round starts it again from opaque.
+        buttonImage.color = new Color(buttonImage.color.r, buttonImage.color.g, buttonImage.color.b, 1f);
         
         // 创建按钮发光动画（透明度循环变化）
         buttonPulseTween = buttonImage.DOFade(0.3f, buttonPulseDuration)
@@ -249,9 +251,10 @@ public class EscapeGameController : MonoBehaviour
     {
         StopCountdownSound();
         ResetGameState();
-        // Kills every DOTween tween in the scene, including tweens owned by other objects, before
-        // starting the new round.
-        DOTween.KillAll();
+        // Kills the fail image's effect, the only one still running after a timeout, and no other
+        // object's tweens.
+        failImage.DOKill();
+        failImage.transform.DOKill();
         StartCoroutine(StartGameRoutine());
     }
 
@@ -294,7 +297,7 @@ public class EscapeGameController : MonoBehaviour
     void OnDestroy()
     {
         StopCountdownSound();
-        DOTween.KillAll();
+        buttonPulseTween?.Kill();
         escapeButton.onClick.RemoveAllListeners();
         retryButton.onClick.RemoveAllListeners();
     }

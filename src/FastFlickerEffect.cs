@@ -57,6 +57,8 @@ public class FastFlickerEffect : MonoBehaviour
         if (currentMaterial != null)
         {
             DOTween.Kill(currentMaterial);
+            // The cancelled flicker never reaches its OnComplete, so its copy is destroyed here.
+            Destroy(currentMaterial);
         }
 
         // 使用自定义材质进行闪烁
@@ -66,7 +68,8 @@ public class FastFlickerEffect : MonoBehaviour
             currentMaterial = new Material(flickerMaterial);
             targetImage.material = currentMaterial;
             
-            Sequence flickerSequence = DOTween.Sequence();
+            // Targeted at its material copy, so the next call's kill reaches it.
+            Sequence flickerSequence = DOTween.Sequence().SetTarget(currentMaterial);
             
             for (int i = 0; i < flashCount; i++)
             {
@@ -108,7 +111,7 @@ public class FastFlickerEffect : MonoBehaviour
         else
         {
             // 备用方案：使用DOTween直接修改颜色
-            Sequence flickerSequence = DOTween.Sequence();
+            Sequence flickerSequence = DOTween.Sequence().SetTarget(targetImage);
             
             for (int i = 0; i < flashCount; i++)
             {

@@ -310,8 +310,8 @@ public class GhostCatchingGame : MonoBehaviour, IPointerDownHandler // 实现IPo
         Vector2 originalPos = shapeHand.rectTransform.anchoredPosition;
         Vector2 downPos = originalPos + Vector2.down * shakeDistance; // 向下移动指定距离
         
-        // 创建下移回弹动画序列
-        Sequence shakeSequence = DOTween.Sequence();
+        // 创建下移回弹动画序列 (targeted at this game, so retry and destroy can end it)
+        Sequence shakeSequence = DOTween.Sequence().SetTarget(this);
         shakeSequence
             .Append(shapeHand.rectTransform.DOAnchorPos(downPos, handShakeDuration)) // 先下移
             .Append(shapeHand.rectTransform.DOAnchorPos(originalPos, handShakeDuration)) // 再回到原位
@@ -385,7 +385,7 @@ public class GhostCatchingGame : MonoBehaviour, IPointerDownHandler // 实现IPo
     /// </summary>
     void FlashBackground(Color flashColor)
     {
-        Sequence flashSequence = DOTween.Sequence();
+        Sequence flashSequence = DOTween.Sequence().SetTarget(this);
         
         // 闪烁动画：原始背景色 → 目标颜色 → 原始背景色
         flashSequence
@@ -454,9 +454,9 @@ public class GhostCatchingGame : MonoBehaviour, IPointerDownHandler // 实现IPo
     /// </summary>
     public void RetryGame()
     {
-        // Both kill-all calls clear every DOTween tween in the scene, including FloatingObject's
-        // looping sequence, not only this game's tweens.
-        DOTween.KillAll();
+        // Ends only this game's sequences, not other objects' tweens; completing them puts the hand
+        // and background back at rest (the hand's check then sees the game has ended).
+        DOTween.Kill(this, true);
         // Also ends the PlayTimerSound coroutine before it reaches its own cleanup, so the audio
         // source is removed here.
         StopAllCoroutines();
@@ -485,7 +485,7 @@ public class GhostCatchingGame : MonoBehaviour, IPointerDownHandler // 实现IPo
 
     void OnDestroy()
     {
-        DOTween.KillAll();
+        DOTween.Kill(this);
         if (timerAudioSource != null)
         {
             Destroy(timerAudioSource);

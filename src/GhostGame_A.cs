@@ -158,7 +158,7 @@ public class GhostGame_A : MonoBehaviour
         // The banner starts at zero scale so that the OutBack ease grows it in, overshoots, and
         // then the shake plays around full size.
         successBanner.localScale = Vector3.zero;
-        Sequence sequence = DOTween.Sequence();
+        Sequence sequence = DOTween.Sequence().SetTarget(this);
         sequence.Append(successBanner.DOScale(Vector3.one, duration: 0.5f)
                 .SetEase(Ease.OutBack))
         .Append(successBanner.DOShakeScale(duration: 0.3f, strength: 0.5f, vibrato: 10, randomness: 90, fadeOut: true));
@@ -166,7 +166,7 @@ public class GhostGame_A : MonoBehaviour
         sequence.OnComplete(() =>
         {
             // OnSucceed and OnEnd fire only after the 0.8 s sequence (0.5 s scale plus 0.3 s
-            // shake) completes; a DOTween.KillAll from RestartGame before then skips both.
+            // shake) completes; a RestartGame before then completes it at once.
             OnSucceed.Invoke();
             OnEnd.Invoke();
         });
@@ -186,7 +186,7 @@ public class GhostGame_A : MonoBehaviour
         imageF.gameObject.SetActive(true);
         retryButton.gameObject.SetActive(true);
         SoundManager.instance.PlaySound("Music/SE/sound_kickattack", 1f);
-        Sequence failSequence = DOTween.Sequence();
+        Sequence failSequence = DOTween.Sequence().SetTarget(this);
         // One loop is 0.6 s (red 0.3 s, back to white 0.3 s); three loops make OnBadEnd fire about
         // 1.8 s after the timeout.
         failSequence.Append(imageF.DOColor(Color.red, 0.3f))
@@ -210,9 +210,9 @@ public class GhostGame_A : MonoBehaviour
     {
         // 停止所有协程和动画
         StopAllCoroutines();
-        // KillAll stops every DOTween tween in the scene, including those started by the cabinet
-        // system, not only this game's sequences.
-        DOTween.KillAll();
+        // Completes only this game's sequences (so OnBadEnd still fires on a quick retry); other
+        // objects' tweens keep running.
+        DOTween.Kill(this, true);
 
         // 重置UI
         InitializeUI();
@@ -221,12 +221,11 @@ public class GhostGame_A : MonoBehaviour
         StartCoroutine(GameFlow());
         //停止所以协程
         StopAllCoroutines();
-        DOTween.KillAll();
+        DOTween.Kill(this, true);
 
         //初始化
-        imageA.color = Color.white;
-        // imageA is made fully white here, while GameFlow sets it to white and then clear again
-        // before hiding it.
+        // imageA goes back to clear, its state before GameFlow flashes it white.
+        imageA.color = Color.clear;
         imageA.gameObject.SetActive(true);
         imageB.gameObject.SetActive(false);
         imageF.gameObject.SetActive(false);

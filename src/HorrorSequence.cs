@@ -149,14 +149,14 @@ public class HorrorSequence : MonoBehaviour
     }
 
     /// <summary>
-    /// This counts only showDuration; appearDelay and the fade times are not included.
+    /// The longest stage run: appearDelay, the 0.2 s fade-in and showDuration.
     /// </summary>
     private float GetLongestDuration()
     {
         float maxDuration = 0;
         foreach (var stage in _stages)
         {
-            maxDuration = Mathf.Max(maxDuration, stage.showDuration);
+            maxDuration = Mathf.Max(maxDuration, stage.appearDelay + 0.2f + stage.showDuration);
         }
         return maxDuration;
     }

@@ -43,7 +43,8 @@ public class ImageSway : MonoBehaviour
         // One cycle is a half-duration shake, a full-duration shake the other way, a half-duration
         // return to zero, then a pause. With duration 2 that is 1 + 2 + 1 = 4 s plus a 0.25–0.75 s
         // pause.
-        _swaySequence = DOTween.Sequence();
+        // Kept after it completes, so StartSway and a re-enable can restart a finite sway.
+        _swaySequence = DOTween.Sequence().SetAutoKill(false);
 
         // 添加摆动动画
         _swaySequence.Append(

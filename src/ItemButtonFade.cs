@@ -25,6 +25,8 @@ public class ItemButtonFade : MonoBehaviour
     public void OnButtonAClick()
     {
         // 第一次点击：执行渐变效果（从按钮 A 渐变到按钮 B）
+        // A repeated click replaces the running fade, so only one chain reaches the event.
+        imageA.DOKill();
         imageA.DOFade(0f, 1.0f).OnComplete(() => // 使用 DOFade 方法将图片透明度从 1 变到 0
         {
             buttonA.gameObject.SetActive(false); // 禁用按钮 A

@@ -263,7 +263,8 @@ public class KTVCaptionSystem : MonoBehaviour
         // 停止可能正在进行的协程
         if (lyricCoroutine != null)
         {
-            // Stopping the coroutine does not stop a fill or fade tween that is already running.
+            // Stopping the coroutine does not stop a running fill or fade tween; those are killed
+            // below.
             StopCoroutine(lyricCoroutine);
             lyricCoroutine = null;
         }
@@ -271,6 +272,8 @@ public class KTVCaptionSystem : MonoBehaviour
         isPlaying = false;
 
         // 隐藏所有组
+        if (group1CanvasGroup != null) group1CanvasGroup.DOKill();
+        if (group2CanvasGroup != null) group2CanvasGroup.DOKill();
         HideAllGroups();
 
         // 重置所有填充图片
@@ -285,6 +288,7 @@ public class KTVCaptionSystem : MonoBehaviour
             if (line.fillImage != null)
             {
                 // Only fillAmount is reset here; the groups were hidden above.
+                line.fillImage.DOKill();
                 line.fillImage.fillAmount = 0f; // 重置为未填充状态
             }
         }

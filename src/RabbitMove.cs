@@ -40,7 +40,8 @@ public class RabbitMove : MonoBehaviour
             image.gameObject.SetActive(false);
             door.gameObject.SetActive(true);
 
-            onComplete?.Invoke();
+            // Both images fade together; the event fires once, with the rabbit's fade.
+            if (image == itemRabbit) onComplete?.Invoke();
         });
     }
 

@@ -65,9 +65,9 @@ public class SequenceEqualJigSaw : MonoBehaviour
         piece1Transform.anchoredPosition = new Vector2(tempPos2.x, tempPos2.y);
         piece2Transform.anchoredPosition = new Vector2(tempPos1.x, tempPos1.y);
 
-        //使用 DOTween 添加移动动画
-        piece1Transform.DOAnchorPos(tempPos2, 0.3f).SetEase(Ease.OutBack);
-        piece2Transform.DOAnchorPos(tempPos1, 0.3f).SetEase(Ease.OutBack);
+        //使用 DOTween 添加移动动画 (from the old spots, since the positions are already swapped)
+        piece1Transform.DOAnchorPos(tempPos2, 0.3f).From(tempPos1).SetEase(Ease.OutBack);
+        piece2Transform.DOAnchorPos(tempPos1, 0.3f).From(tempPos2).SetEase(Ease.OutBack);
 
         //交换编号
         PuzzlePieceButton pieceButton1 = piece1.GetComponent<PuzzlePieceButton>();

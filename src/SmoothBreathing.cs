@@ -14,13 +14,13 @@ public class SmoothBreathing : MonoBehaviour
 
     void Start()
     {
-        breathSequence = DOTween.Sequence();
+        breathSequence = DOTween.Sequence()
+            .Append(transform.DOScale(transform.localScale * (1 + scaleAmp.x), period / 2).SetEase(Ease.InOutSine));
 
+        // Any other value breathes once.
         if (loopWhenValueEqualsNegativeOne == -1)
         {
-            breathSequence
-                .Append(transform.DOScale(transform.localScale * (1 + scaleAmp.x), period / 2).SetEase(Ease.InOutSine))
-                .SetLoops(-1);
+            breathSequence.SetLoops(-1);
         }
 
         // The return-to-original step is appended after SetLoops, so it is part of the same

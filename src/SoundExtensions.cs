@@ -35,12 +35,12 @@ public static class SoundExtensions
     /// </summary>
     static void AudioFade(this AudioSource source, float start, float end, float duration)
     {
-        // Earlier fades on the same source are not killed, so overlapping fades both write volume
-        // each frame.
+        // An earlier fade on the same source is killed, so only one tween writes its volume.
+        DOTween.Kill(source);
         DOTween.To((x) => 
         { 
             source.volume = x;
-        }, start, end, duration).SetUpdate(true);
+        }, start, end, duration).SetUpdate(true).SetTarget(source);
     }
     #endregion
 }

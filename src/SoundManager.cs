@@ -120,7 +120,7 @@ public class SoundManager : MonoBehaviour
        // Stopping the shared source also cuts any one-shot effects still playing on it.
        AudioSource.Stop();
        var clip = GetAudio(name);
-       // The volume argument is not applied here; the source keeps its current volume.
+       AudioSource.volume = volume;
        AudioSource.clip = clip;
        AudioSource.Play();
        Debug.Log("播放背景音乐");

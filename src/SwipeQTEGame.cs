@@ -304,7 +304,7 @@ public class SwipeQTEGame : MonoBehaviour, IPointerDownHandler, IDragHandler, IP
         // 滑动指示器短暂变红示错
         if (swipeIndicator != null)
         {
-            var seq = DOTween.Sequence();
+            var seq = DOTween.Sequence().SetTarget(this);
             seq.Append(swipeIndicator.DOColor(new Color(1, 0.5f, 0.5f), 0.1f));
             seq.Append(swipeIndicator.DOColor(Color.white, 0.2f));
         }
@@ -382,7 +382,7 @@ public class SwipeQTEGame : MonoBehaviour, IPointerDownHandler, IDragHandler, IP
         successBanner.gameObject.SetActive(true);
         successBanner.localScale = Vector3.zero;
 
-        Sequence seq = DOTween.Sequence();
+        Sequence seq = DOTween.Sequence().SetTarget(this);
         seq.Append(successBanner.DOScale(Vector3.one, 0.5f).SetEase(Ease.OutBack))
             .Append(successBanner.DOShakeScale(0.3f, 0.5f, 10, 90, true))
             .OnComplete(() =>
@@ -404,16 +404,16 @@ public class SwipeQTEGame : MonoBehaviour, IPointerDownHandler, IDragHandler, IP
         imageF.gameObject.SetActive(true);
         retryButton.gameObject.SetActive(true);
 
-        Sequence seq = DOTween.Sequence();
+        Sequence seq = DOTween.Sequence().SetTarget(this);
         seq.Append(imageF.transform.DOShakePosition(1f, 20, 30))
             .OnComplete(() => { OnBadEnd.Invoke(); });
     }
 
     public void RestartGame()
     {
-        // This kills every active DOTween tween in the scene, not only this object's, including
-        // loops such as TitleRabbitMove's bob and TwoButtonPicks' floats.
-        DOTween.KillAll();
+        // Completes only this game's sequences, so a retry during the failure shake still fires
+        // OnBadEnd and leaves imageF in place; other objects' tweens keep running.
+        DOTween.Kill(this, true);
         if (gameFlow != null)
         {
             StopCoroutine(gameFlow);

@@ -357,6 +357,8 @@ public class WalkEscapeFromGhost : MonoBehaviour
         if (currentFlickerMaterial != null)
         {
             currentFlickerMaterial.DOKill();
+            // The cancelled flicker never reaches its OnComplete, so its copy is destroyed here.
+            Destroy(currentFlickerMaterial);
         }
 
         flickerImage.gameObject.SetActive(true);
@@ -368,7 +370,8 @@ public class WalkEscapeFromGhost : MonoBehaviour
             flickerImage.material = currentFlickerMaterial;
             flickerImage.color = originalFlickerColor;
 
-            Sequence flickerSeq = DOTween.Sequence();
+            // Targeted at its material copy, so the DOKill above reaches it on the next call.
+            Sequence flickerSeq = DOTween.Sequence().SetTarget(currentFlickerMaterial);
 
             for (int i = 0; i < flashCount; i++)
             {
@@ -424,7 +427,7 @@ public class WalkEscapeFromGhost : MonoBehaviour
         }
         else
         {
-            Sequence flickerSeq = DOTween.Sequence();
+            Sequence flickerSeq = DOTween.Sequence().SetTarget(flickerImage);
             flickerImage.material = originalFlickerMaterial;
             flickerImage.color = originalFlickerColor;
 
@@ -511,6 +514,12 @@ public class WalkEscapeFromGhost : MonoBehaviour
     {
         if (!ghostCanMove)
         {
+            // Stopping mid-walk also stops the walk frames, once.
+            if (ghostCurrentSpeed != 0f)
+            {
+                ghostCurrentSpeed = 0f;
+                UpdateGhostAnimation();
+            }
             return;
         }
 
@@ -518,7 +527,8 @@ public class WalkEscapeFromGhost : MonoBehaviour
         bool ifMoving = false;
 
         // 键盘按下'd'或右箭头
-        bool rightKeyPressed = ghostKeyboard.dKey.isPressed || ghostKeyboard.rightArrowKey.isPressed;
+        // Without a keyboard (Keyboard.current was null at Awake) only the mouse moves the player.
+        bool rightKeyPressed = ghostKeyboard != null && (ghostKeyboard.dKey.isPressed || ghostKeyboard.rightArrowKey.isPressed);
 
         // 鼠标长按右侧区域
         bool rightMousePressed = isMouseRightPressed && isLongPressActive;
@@ -712,6 +722,9 @@ public class WalkEscapeFromGhost : MonoBehaviour
         ghostWalkSeq.Kill();
         if (currentFlickerMaterial != null)
         {
+            // The running flicker is stopped and the image given back its own material first.
+            currentFlickerMaterial.DOKill();
+            flickerImage.material = originalFlickerMaterial;
             Destroy(currentFlickerMaterial);
             currentFlickerMaterial = null;
         }

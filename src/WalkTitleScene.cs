@@ -263,6 +263,8 @@ public class WalkTitleScene : MonoBehaviour
     {
         titleIsAutoWalking = false;
         titleCurrentSpeed = 0f;
+        // Movement stays disabled after the walk, so the idle frame is set here.
+        UpdateTitleAnimation();
         // 显示遮罩并淡入
         titleEntryMask.gameObject.SetActive(true);
         // The mask starts fully clear before fading to opaque, so it fades in from nothing even if
@@ -366,7 +368,8 @@ public class WalkTitleScene : MonoBehaviour
         bool isMoving = false;
         
         // With titleAllowMoveLeft off, the key or click is ignored and the speed stays zero.
-        if (titleKeyboard.aKey.isPressed || titleKeyboard.leftArrowKey.isPressed || titleMouseLeftPressed)
+        // Without a keyboard (Keyboard.current was null at Start) only the mouse moves the player.
+        if ((titleKeyboard != null && (titleKeyboard.aKey.isPressed || titleKeyboard.leftArrowKey.isPressed)) || titleMouseLeftPressed)
         {
             if (titleAllowMoveLeft)
             {
@@ -419,9 +422,9 @@ public class WalkTitleScene : MonoBehaviour
         
         if (titleForeground != null)
         {
-            // Scenery moves by the same step the character took, scaled by
-            // titleBackgroundMoveRatio.
-            float foregroundMove = (currentPos.x - newX) * stepScale * titleBackgroundMoveRatio;
+            // The foreground moves by the same step the character took and the background by that
+            // step scaled by titleBackgroundMoveRatio, as in the other walks.
+            float foregroundMove = (currentPos.x - newX) * stepScale;
             titleForeground.position += new Vector3(-foregroundMove, 0, 0);
         }
         
@@ -805,5 +808,12 @@ public class WalkTitleScene : MonoBehaviour
         // sequence.
         transform.position = titleOriginalPosition;
         titleMouseLeftPressed = false;
+        // An entry walk cut short by disabling plays again on the next enable instead of locking
+        // movement (it only starts with movement enabled).
+        if (titleIsPlayingEntryAnimation)
+        {
+            titleIsPlayingEntryAnimation = false;
+            titleMovementEnabled = true;
+        }
     }
 }

@@ -144,8 +144,10 @@ public class WardrobeSystem : MonoBehaviour
 
     private void SetImageTransparency(Image image, float alpha)
     {
-        // A null image is skipped. Only alpha changes; the RGB colour is kept.
+        // A null image is skipped. Its running fades are killed; only alpha changes, the RGB colour
+        // is kept.
         if (image == null) return;
+        image.DOKill();
         Color color = image.color;
         color.a = alpha;
         image.color = color;
@@ -165,11 +167,12 @@ public class WardrobeSystem : MonoBehaviour
         topGarment.anchoredPosition = topHomePosition;
         bottomGarment.anchoredPosition = bottomHomePosition;
 
+        // Fades still running from a placement are killed so they cannot undo the reset.
         CanvasGroup topGroup = topGarment.GetComponent<CanvasGroup>();
-        if (topGroup != null) topGroup.alpha = 1;
+        if (topGroup != null) { topGroup.DOKill(); topGroup.alpha = 1; }
 
         CanvasGroup bottomGroup = bottomGarment.GetComponent<CanvasGroup>();
-        if (bottomGroup != null) bottomGroup.alpha = 1;
+        if (bottomGroup != null) { bottomGroup.DOKill(); bottomGroup.alpha = 1; }
 
         SetImageTransparency(topWornImage, 0);
         SetImageTransparency(bottomWornImage, 0);

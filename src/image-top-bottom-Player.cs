@@ -317,7 +317,9 @@ public class PlayerWalkController : MonoBehaviour
 
         if (!isTurning)
         {
-            if ((keyboard.aKey.isPressed || keyboard.leftArrowKey.isPressed || mouseLeftPressed) && allowMoveLeft)
+            // Without a keyboard (Keyboard.current was null at Start) only the mouse moves the player.
+            bool hasKeyboard = keyboard != null;
+            if (((hasKeyboard && (keyboard.aKey.isPressed || keyboard.leftArrowKey.isPressed)) || mouseLeftPressed) && allowMoveLeft)
             {
                 targetSpeed = -moveSpeed;
                 isMoving = true;
@@ -329,7 +331,7 @@ public class PlayerWalkController : MonoBehaviour
                     return;
                 }
             }
-            else if (keyboard.dKey.isPressed || keyboard.rightArrowKey.isPressed || mouseRightPressed)
+            else if ((hasKeyboard && (keyboard.dKey.isPressed || keyboard.rightArrowKey.isPressed)) || mouseRightPressed)
             {
                 if (allowMoveRight)
                 {
@@ -599,6 +601,7 @@ public class PlayerWalkController : MonoBehaviour
             .AppendCallback(() => playerImage.sprite = walkFrame2)
             .AppendInterval(walkFrameInterval)
             .SetLoops(-1)
+            .SetTarget(this)
             .Play();
         Collider2D boundaryCollider = backgroundBoundary.GetComponent<Collider2D>();
         bool wasColliderEnabled = boundaryCollider != null && boundaryCollider.enabled;
@@ -713,6 +716,14 @@ public class PlayerWalkController : MonoBehaviour
         // 禁用时重置鼠标控制状态
         mouseLeftPressed = false;
         mouseRightPressed = false;
+        // An entry walk cut short by disabling stops its frame loop and plays again on the next
+        // enable instead of locking movement (it only starts with movement enabled).
+        if (isPlayingEntryAnimation)
+        {
+            DOTween.Kill(this);
+            isPlayingEntryAnimation = false;
+            movementEnabled = true;
+        }
     }
 }
 

@@ -18,6 +18,7 @@ public class SpecialEffect : MonoBehaviour
     private Image _targetImage;
     private Material _originalMaterial;
     private Color _originalColor;
+    private Material _negativeInstance;
 
     [Header("Settings")]
     [SerializeField] private float _effectDuration = 0.8f;
@@ -44,7 +45,7 @@ public class SpecialEffect : MonoBehaviour
     private IEnumerator EffectRoutine()
     {
         // 创建负片材质实例
-        Material negativeInstance = new Material(_negativeMaterial);
+        _negativeInstance = new Material(_negativeMaterial);
 
         // 创建复合动画序列
         Sequence seq = DOTween.Sequence();
@@ -69,7 +70,7 @@ public class SpecialEffect : MonoBehaviour
         seq.InsertCallback(_negativeTriggerTime, () =>
         {
             // A copy made per run, so the shared material asset is never modified.
-            _targetImage.material = negativeInstance;
+            _targetImage.material = _negativeInstance;
             // Requires a MainCamera-tagged camera and a non-null shutter clip.
             AudioSource.PlayClipAtPoint(_shutterSound, Camera.main.transform.position, 0.8f);
             Debug.Log($"负片效果在 {_negativeTriggerTime} 秒触发");
@@ -82,7 +83,7 @@ public class SpecialEffect : MonoBehaviour
             // original colour.
             _targetImage.material = _originalMaterial;
             // Destroyed here so each run's material copy does not leak.
-            Destroy(negativeInstance);
+            Destroy(_negativeInstance);
             OnCompleteEvents?.Invoke();
         });
 
@@ -95,7 +96,9 @@ public class SpecialEffect : MonoBehaviour
     private void OnDestroy()
     {
         DOTween.Kill(this);
-        // Also restores the material if the object dies mid-effect before OnComplete runs.
+        // Also restores the material, and destroys the copy, if the object dies mid-effect before
+        // OnComplete runs.
         _targetImage.material = _originalMaterial;
+        if (_negativeInstance != null) Destroy(_negativeInstance);
     }
 }

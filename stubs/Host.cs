@@ -72,6 +72,7 @@ namespace UnityEngine
             Time.frameCount = 0;
             Time.timeScale = 1;
             InputSystem.InputControl.ReleaseAll();
+            InputSystem.Keyboard.current = InputSystem.Keyboard.connected;
             Graphics.lastMaterial = null;
             Graphics.used = false;
         }

@@ -181,7 +181,9 @@ namespace UnityEngine.InputSystem
 
     public class Keyboard
     {
-        public static Keyboard current { get; } = new Keyboard();
+        internal static readonly Keyboard connected = new Keyboard();
+        /// <summary>Null on a device with no keyboard: a run may set it so; Host.Reset plugs it back.</summary>
+        public static Keyboard current { get; set; } = connected;
         public KeyControl aKey { get; } = new KeyControl();
         public KeyControl dKey { get; } = new KeyControl();
         public KeyControl leftArrowKey { get; } = new KeyControl();

@@ -40,12 +40,16 @@ public class FadeEffectTests : SceneTest
         Assert.False(imageB.gameObject.activeSelf);
 
         swap.OnButtonAClick();
+        Host.Run(0.3f);
+        swap.OnButtonAClick();
         Host.Run(1.05f);
         Assert.False(imageA.gameObject.activeSelf);
         Assert.True(imageB.gameObject.activeSelf);
         Host.Run(1f);
         Assert.Equal(1f, imageB.color.a);
         Assert.Equal(0, done());
+        Host.Run(1f);
+        Assert.Equal(1, done());
         Host.Run(1f);
         Assert.Equal(1, done());
     }
@@ -132,7 +136,7 @@ public class FadeEffectTests : SceneTest
         Host.Run(1f);
         Assert.False(heart.gameObject.activeSelf || rabbit.gameObject.activeSelf);
         Assert.True(door.gameObject.activeSelf);
-        Assert.Equal(2, done());   // once for each faded image
+        Assert.Equal(1, done());
     }
 }
 
@@ -331,6 +335,19 @@ public class HitEffectTests : SceneTest
         Assert.Equal(Color.white, withMaterial.color);
         Assert.True(copy == null);
         Assert.Equal(new Color(0.5f, 0.5f, 0.5f, 1), plain.color);
+
+        lamp.TriggerFlicker();
+        Host.Run(0.05f);
+        var first = withMaterial.material;
+        lamp.TriggerFlicker();
+        var second = withMaterial.material;
+        Host.Run(0.05f);
+        Assert.True(first == null);
+        Assert.Same(second, withMaterial.material);
+        Assert.True(second != null);
+        Host.Run(0.4f);
+        Assert.Same(original, withMaterial.material);
+        NoErrors();
     }
 
     [Fact]

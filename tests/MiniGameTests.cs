@@ -1,4 +1,5 @@
 using System;
+using DG.Tweening;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -160,6 +161,14 @@ public class SwipeQTEGameTests : SceneTest
         Assert.Equal(2, eventA());
         Host.Run(1.05f);
         Assert.Equal(1, badEnd());
+
+        var other = Add<Image>(Ui("Other")).DOFade(0, 10f);
+        game.retryButton.OnPointerClick(Pointer());
+        Host.Run(1.25f + 2.05f);
+        game.retryButton.OnPointerClick(Pointer());
+        Assert.Equal(2, badEnd());
+        Assert.Equal(Vector3.zero, game.imageF.transform.localPosition);
+        Assert.True(other.IsActive());
     }
 }
 
@@ -267,8 +276,10 @@ public class StanceBarTests : SceneTest
         Assert.Equal("00", game.timerText.text);
         Assert.True(game.failImage.gameObject.activeSelf && game.retryButton.gameObject.activeSelf);
 
+        var other = Add<Image>(Ui("Other")).DOFade(0, 10f);
         game.retryButton.OnPointerClick(Pointer());
         Assert.False(game.failImage.gameObject.activeSelf);
+        Assert.True(other.IsActive());
         Host.Run(1.05f);
         while (!Inside(hand.rectTransform, red.rectTransform)) Host.Frame();
         game.OnPointerDown(Pointer());
@@ -325,8 +336,11 @@ public class EscapeGameTests : SceneTest
         Assert.Equal(1, badEnd());
         Assert.Equal(1, ended());
 
+        var other = Add<Image>(Ui("Other")).DOFade(0, 10f);
         game.retryButton.OnPointerClick(Pointer());
         Assert.False(game.retryButton.gameObject.activeSelf);
+        Assert.Equal(Color.clear, game.imageA.color);
+        Assert.True(other.IsActive());
         Host.Run(1.05f);
         Assert.Equal(3, eventA());
     }
@@ -361,9 +375,11 @@ public class EscapeGameTests : SceneTest
         Assert.True(game.failImage.gameObject.activeSelf && game.retryButton.gameObject.activeSelf);
         Assert.Equal((2, 1), (started(), failed()));
 
+        var other = Add<Image>(Ui("Other")).DOFade(0, 10f);
         game.retryButton.OnPointerClick(Pointer());
         Assert.False(game.failImage.gameObject.activeSelf);
         Assert.Equal(3, started());
+        Assert.True(other.IsActive());
         Host.Run(2.05f);
         escape.OnPointerClick(Pointer());
         Assert.Equal(2, succeeded());
@@ -391,8 +407,10 @@ public class CameraShootingTests : SceneTest
         Host.Run(0.05f);
         Assert.NotEqual(Color.white, background.color);
         Assert.NotEqual(new Vector3(30, 0, 0), shutter.transform.localPosition);
+        shutter.OnPointerClick(Pointer());
         Host.Run(0.9f);
         Assert.Equal(Color.white, background.color);
+        Assert.Equal(new Vector3(30, 0, 0), shutter.transform.localPosition);
         Assert.Equal(0, succeeded());
 
         Host.Run(0.35f);

@@ -177,6 +177,8 @@ public class DragTests : SceneTest
         Assert.True(Logged("PlayOneShot: sound_Click"));
         Of(0).OnPointerClick(Pointer());
         Of(1).OnPointerClick(Pointer());
+        Assert.Equal(Vector2.zero, pieces[0].GetComponent<RectTransform>().anchoredPosition);
+        Host.Run(0.35f);
         Assert.Equal(new Vector2(100, 0), pieces[0].GetComponent<RectTransform>().anchoredPosition);
         Assert.Equal((1, 2), (pieces[0].initialNumber, pieces[1].initialNumber));
         Assert.Equal(Color.white, pieces[0].GetComponent<Image>().color);
@@ -241,6 +243,7 @@ public class CabinetTests : SceneTest
         Host.Run(0.8f);
         Assert.Equal((1, 1), (contentEnd(), unloaded()));
         Assert.True(opened == null);
+        Assert.False(mask.gameObject.activeSelf || cabinetImage.gameObject.activeSelf);
 
         system.ActivateCabinet(2);
         Assert.Equal(new Vector3(-50, 0, 0), parent.transform.GetComponentInChildren<Button>().transform.localPosition);
@@ -289,6 +292,10 @@ public class CharacterMapTests : SceneTest
         Host.Run(0.95f);
         Assert.Equal(new Vector2(200, 0), character.anchoredPosition);
         Assert.Equal(1, finished());
+        map.OnPointerEnter(Pointer());
+        Host.Run(0.3f);
+        map.OnPointerExit(Pointer());
+        Assert.Equal(new Vector2(200, 0), character.anchoredPosition);
 
         var other = Add<Image>(Ui("Other"));
         int faded = 0;
@@ -377,7 +384,10 @@ public class HorrorTests : SceneTest
         Assert.True(images[2] == null);
         Assert.True(images[3].gameObject.activeSelf);
         Assert.Equal(0, done());
-        Host.Run(0.2f);
+        Host.Run(0.35f);
+        Assert.Equal(1f, images[3].color.a);
+        Assert.Equal(0, done());
+        Host.Run(0.1f);
         Assert.Equal(1, done());
     }
 

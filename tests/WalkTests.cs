@@ -164,6 +164,22 @@ public class WalkTests : SceneTest
         keys.dKey.Release();
     }
 
+    [Fact]
+    public void GhostRunMovesOnAMouseLongPressOnADeviceWithNoKeyboard()
+    {
+        Keyboard.current = null;
+        var foreground = Ui("Foreground");
+        Add<WalkEscapeFromGhost>(Ui("Player", w: 100, h: 200), ("ghostForeground", foreground.transform),
+            ("ghostImage", Add<Image>(Ui("Ghost", x: -2000))), ("ghostMoveSpeed", 100f), ("ghostChaseSpeed", 0f));
+        Load();
+
+        Mouse.current.position.Set(new Vector2(40, 0));
+        Mouse.current.leftButton.Press();
+        Host.Run(0.3f);
+        Assert.True(foreground.transform.position.x < 0f);
+        NoErrors();
+    }
+
     WalkTitleScene Title(bool autoWalk, List<TitleTriggerZone> zones, GameObject background)
     {
         MainCamera();
