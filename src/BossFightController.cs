@@ -791,10 +791,10 @@ public class BossFightController : MonoBehaviour
         // 切换到下一个元素
         if (currentSequenceIndex < bossSequence.Length)
         {
-            int currentName = bossSequence[currentSequenceIndex];
-            if (currentName < masks.Length && masks[currentName] != null)
+            int currentElement = bossSequence[currentSequenceIndex];
+            if (currentElement < masks.Length && masks[currentElement] != null)
             {
-                masks[currentName].gameObject.SetActive(false);
+                masks[currentElement].gameObject.SetActive(false);
             }
         }
 
@@ -804,14 +804,14 @@ public class BossFightController : MonoBehaviour
 
         if (currentSequenceIndex < bossSequence.Length)
         {
-            int nextName = bossSequence[currentSequenceIndex];
-            if (nextName < masks.Length && masks[nextName] != null)
+            int nextElement = bossSequence[currentSequenceIndex];
+            if (nextElement < masks.Length && masks[nextElement] != null)
             {
-                masks[nextName].gameObject.SetActive(true);
+                masks[nextElement].gameObject.SetActive(true);
             }
             else
             {
-                Debug.LogError($"未配置属性 {nextName} 的蒙版图片");
+                Debug.LogError($"未配置属性 {nextElement} 的蒙版图片");
             }
         }
 

@@ -456,19 +456,19 @@ public class PlayerWalkController : MonoBehaviour
         RectTransform rect = playerImage.GetComponent<RectTransform>();
         // The pivot moves to the edge the character turns around, so the scale flip pivots on that
         // edge rather than the centre.
-        float originalPivotX = turnToRight ? 0 : 1;
-        rect.pivot = new Vector2(originalPivotX, rect.pivot.y);
+        float turnPivotX = turnToRight ? 0 : 1;
+        rect.pivot = new Vector2(turnPivotX, rect.pivot.y);
 
 
         // newPosition is computed here but never applied to the transform.
         Vector3 newPosition = transform.position;
         if (turnToRight)
         {
-            newPosition.x += rect.rect.width * (1 - originalPivotX) * transform.lossyScale.x;
+            newPosition.x += rect.rect.width * (1 - turnPivotX) * transform.lossyScale.x;
         }
         else
         {
-            newPosition.x -= rect.rect.width * originalPivotX * transform.lossyScale.x;
+            newPosition.x -= rect.rect.width * turnPivotX * transform.lossyScale.x;
         }
 
         // isTurning stays true until this tween completes, and HandleMovement ignores direction
@@ -578,10 +578,10 @@ public class PlayerWalkController : MonoBehaviour
         // The start X is measured from the boundary's left edge, like trigger zones. Example:
         // width 3000 at scale 0.5 with startXInBackground 1500 gives position.x + (1500 - 1500) *
         // 0.5, the boundary centre.
-        float boundaryLeftEdge = backgroundBoundary.position.x + (startXInBackground - boundaryWidth/2) * canvasScale;
+        float startWorldX = backgroundBoundary.position.x + (startXInBackground - boundaryWidth/2) * canvasScale;
 
         Vector3 startPos = new Vector3(
-            boundaryLeftEdge, // 使用安全计算方式
+            startWorldX, // 使用安全计算方式
             originalPosition.y, // 保持当前高度
             originalPosition.z
         );

@@ -12,18 +12,18 @@ public class ScreenCanvasFit : MonoBehaviour
         float DefaultScreenWidth = 1920;
         float DefaultScreenHeight = 1080;
         float fixedWidth = 0;
-        float fixedHeight = 0;
+        float ScreenHeight = 0;
 
         float ScreenWidth = Screen.width;
-        fixedHeight = Screen.height;
+        ScreenHeight = Screen.height;
 
-        float DefaultScreenRadio = DefaultScreenWidth / DefaultScreenHeight;
-        float ScreenRadio = ScreenWidth / fixedHeight;
+        float DefaultScreenRatio = DefaultScreenWidth / DefaultScreenHeight;
+        float ScreenRatio = ScreenWidth / ScreenHeight;
 
-        if (ScreenRadio < DefaultScreenRadio)
+        if (ScreenRatio < DefaultScreenRatio)
         {
             // Only used as a non-zero flag. For example, 1.78 / 1.33 ≈ 1.33 on a 4:3 screen.
-            fixedWidth = DefaultScreenRadio / ScreenRadio;
+            fixedWidth = DefaultScreenRatio / ScreenRatio;
         }
 
         CanvasScaler canvasScaler = this.transform.GetComponent<CanvasScaler>();

@@ -86,13 +86,13 @@ public class SoundManager : MonoBehaviour
     /// in the Inspector.
     /// </summary>
     [SerializeField] private Dictionary<string, AudioClip> dictAudio = new Dictionary<string, AudioClip>();
-    AudioSource AudioSource;
+    AudioSource audioSource;
 
     private void Awake()
     {
         instance = this;
         // Null if the GameObject has no AudioSource, and every play call then throws.
-        AudioSource = GetComponent<AudioSource>();
+        audioSource = GetComponent<AudioSource>();
     }
 
     //加载音效
@@ -118,17 +118,17 @@ public class SoundManager : MonoBehaviour
     public void PlayBGM(string name, float volume = 1f )
     { 
        // Stopping the shared source also cuts any one-shot effects still playing on it.
-       AudioSource.Stop();
+       audioSource.Stop();
        var clip = GetAudio(name);
-       AudioSource.volume = volume;
-       AudioSource.clip = clip;
-       AudioSource.Play();
+       audioSource.volume = volume;
+       audioSource.clip = clip;
+       audioSource.Play();
        Debug.Log("播放背景音乐");
     }
     //停止背景音乐
     public void StopBGM()
     {
-        AudioSource.Stop();
+        audioSource.Stop();
     }
     //播放音效 name是音效路径名
     public void PlaySound(string path, float volume = 1f)
@@ -136,6 +136,6 @@ public class SoundManager : MonoBehaviour
         // Bypasses the cache and loads on every call; a null clip from a bad path is passed
         // straight to PlayOneShot.
         var clip = LoadAudio(path) ;
-        AudioSource.PlayOneShot(clip, volume);
+        audioSource.PlayOneShot(clip, volume);
     }
 }

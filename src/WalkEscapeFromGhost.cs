@@ -523,8 +523,8 @@ public class WalkEscapeFromGhost : MonoBehaviour
             return;
         }
 
-        float moveDir = 0f;
-        bool ifMoving = false;
+        float targetSpeed = 0f;
+        bool isMoving = false;
 
         // 键盘按下'd'或右箭头
         // Without a keyboard (Keyboard.current was null at Awake) only the mouse moves the player.
@@ -538,11 +538,11 @@ public class WalkEscapeFromGhost : MonoBehaviour
         {
             // Input only ever moves the player right. The player sprite stays in place while the
             // scene scrolls left beneath it.
-            moveDir = ghostMoveSpeed;
-            ifMoving = true;
+            targetSpeed = ghostMoveSpeed;
+            isMoving = true;
         }
 
-        ghostCurrentSpeed = ifMoving ? moveDir : 0f;
+        ghostCurrentSpeed = isMoving ? targetSpeed : 0f;
 
         if (Mathf.Abs(ghostCurrentSpeed) > 0.01f)
         {
@@ -643,7 +643,7 @@ public class WalkEscapeFromGhost : MonoBehaviour
         float boundaryWidthHalf = ghostBoundary.rect.width * 0.5f;
         // Converts a centre-based local x to one measured from the boundary's left edge. Zone
         // centres use this same scale.
-        float playerWorldX = localPoint2D.x + boundaryWidthHalf;
+        float relativeX = localPoint2D.x + boundaryWidthHalf;
 
         foreach (var zone in ghostZones)
         {
@@ -654,7 +654,7 @@ public class WalkEscapeFromGhost : MonoBehaviour
 
             float zoneLeftEdge = zone.zoneCenterX - zone.zoneWidth / 2f;
             float zoneRightEdge = zone.zoneCenterX + zone.zoneWidth / 2f;
-            bool isInZone = playerWorldX >= zoneLeftEdge && playerWorldX <= zoneRightEdge;
+            bool isInZone = relativeX >= zoneLeftEdge && relativeX <= zoneRightEdge;
 
             if (isInZone && !zone.playerInZone)
             {

@@ -491,8 +491,8 @@ public class WalkTitleScene : MonoBehaviour
         if (titleBackgroundBoundary == null)
             return true;
             
-        Vector2 screenPos;
-        RectTransformUtility.ScreenPointToLocalPointInRectangle(titleBackgroundBoundary, RectTransformUtility.WorldToScreenPoint(Camera.main, transform.position), Camera.main, out screenPos);
+        Vector2 localPos;
+        RectTransformUtility.ScreenPointToLocalPointInRectangle(titleBackgroundBoundary, RectTransformUtility.WorldToScreenPoint(Camera.main, transform.position), Camera.main, out localPos);
         
         // The limits are in the boundary's local space, centred on its pivot. Example: width 1920
         // and left offset 100 give a minimum X of -860.
@@ -501,7 +501,7 @@ public class WalkTitleScene : MonoBehaviour
         
         // Only leftward movement is limited, and the check uses the current speed sign as well as
         // the step.
-        if (titleCurrentSpeed < 0 && (screenPos.x + moveAmount) < minX)
+        if (titleCurrentSpeed < 0 && (localPos.x + moveAmount) < minX)
             return false;
         
         return true;
@@ -527,13 +527,13 @@ public class WalkTitleScene : MonoBehaviour
         if (titleBackgroundBoundary == null || titleTriggerZones.Count == 0)
             return;
 
-        Vector2 screenPos;
-        RectTransformUtility.ScreenPointToLocalPointInRectangle(titleBackgroundBoundary, RectTransformUtility.WorldToScreenPoint(Camera.main, transform.position), Camera.main, out screenPos);
+        Vector2 localPos;
+        RectTransformUtility.ScreenPointToLocalPointInRectangle(titleBackgroundBoundary, RectTransformUtility.WorldToScreenPoint(Camera.main, transform.position), Camera.main, out localPos);
 
         // Shifts local X so that 0 is one edge of the boundary, the same space zone titleCenterX
         // and titleWidth use.
-        float backgroundLeftEdge = titleBackgroundBoundary.rect.width * 0.5f;
-        float absolutePlayerX = screenPos.x + backgroundLeftEdge;
+        float boundaryHalfWidth = titleBackgroundBoundary.rect.width * 0.5f;
+        float absolutePlayerX = localPos.x + boundaryHalfWidth;
 
         foreach (var zone in titleTriggerZones)
         {
