@@ -150,7 +150,6 @@ public class BossFightController : MonoBehaviour
     private float currentPlayerHealth = 100f;
     private int currentSequenceIndex = 0;
     private bool isProcessing = false;
-    private Color originalBossColor;
     private Color originalBossBodyColor; // 保存Boss身体原始颜色
     private Color originalPlayerColor;
 
@@ -370,7 +369,6 @@ public class BossFightController : MonoBehaviour
         {
             // Re-read on every reset, so whatever colour bossBody has at that moment becomes the
             // restore colour for both flashes.
-            originalBossColor = bossBody.color;
             originalBossBodyColor = bossBody.color;
         }
 
@@ -756,7 +754,7 @@ public class BossFightController : MonoBehaviour
             }
 
             yield return new WaitForSeconds(bossFlashTime);
-            bossBody.color = originalBossColor;
+            bossBody.color = originalBossBodyColor;
         }
 
         // 计算伤害（大师模式第四次及之后的攻击伤害更高）
@@ -881,12 +879,11 @@ public class BossFightController : MonoBehaviour
             if (button != null)
             {
                 RectTransform rt = button.GetComponent<RectTransform>();
-                Vector2 centerScreenPos = screenCenter;
                 Vector2 targetPos;
 
                 RectTransformUtility.ScreenPointToLocalPointInRectangle(
                     rt.parent.GetComponent<RectTransform>(),
-                    centerScreenPos,
+                    screenCenter,
                     Camera.main,
                     out targetPos
                 );

@@ -18,7 +18,6 @@ public class DragAndDrop : MonoBehaviour, IDragHandler, IBeginDragHandler, IEndD
     public float delayAfterChange = 0.5f;
     public float destroyDuration = 0.2f;
 
-    private RectTransform imageAButtonRect;
     private Vector2 originalPosition;
     private bool isDragging;
     private Vector2 dragOffset;
@@ -28,16 +27,15 @@ public class DragAndDrop : MonoBehaviour, IDragHandler, IBeginDragHandler, IEndD
 
     void Start()
     {
-        imageAButtonRect = imageAButton;
-        originalPosition = imageAButtonRect.anchoredPosition;
+        originalPosition = imageAButton.anchoredPosition;
         if (enableTargetChange && targetImageComponent != null)
         {
             originalSprite = targetImageComponent.sprite; // 使用sprite属性获取当前图像
         }
-        dragItemCanvasGroup = imageAButtonRect.GetComponent<CanvasGroup>();
+        dragItemCanvasGroup = imageAButton.GetComponent<CanvasGroup>();
         if (dragItemCanvasGroup == null)
         {
-            dragItemCanvasGroup = imageAButtonRect.gameObject.AddComponent<CanvasGroup>();
+            dragItemCanvasGroup = imageAButton.gameObject.AddComponent<CanvasGroup>();
         }
     }
 
@@ -45,27 +43,27 @@ public class DragAndDrop : MonoBehaviour, IDragHandler, IBeginDragHandler, IEndD
     {
         isDragging = true;
         RectTransformUtility.ScreenPointToLocalPointInRectangle(
-            imageAButtonRect.parent as RectTransform,
+            imageAButton.parent as RectTransform,
             eventData.position,
             eventData.pressEventCamera,
             out Vector2 localPoint
         );
         // Keeps the grab point under the pointer instead of snapping the item's pivot to it.
-        dragOffset = imageAButtonRect.anchoredPosition - localPoint;
+        dragOffset = imageAButton.anchoredPosition - localPoint;
         // Drawn last so the dragged item stays above its siblings.
-        imageAButtonRect.SetAsLastSibling();
+        imageAButton.SetAsLastSibling();
     }
 
     public void OnDrag(PointerEventData eventData)
     {
         if (!isDragging) return;
         RectTransformUtility.ScreenPointToLocalPointInRectangle(
-            imageAButtonRect.parent as RectTransform,
+            imageAButton.parent as RectTransform,
             eventData.position,
             eventData.pressEventCamera,
             out Vector2 localPoint
         );
-        imageAButtonRect.anchoredPosition = localPoint + dragOffset;
+        imageAButton.anchoredPosition = localPoint + dragOffset;
     }
 
     public void OnEndDrag(PointerEventData eventData)
@@ -82,7 +80,7 @@ public class DragAndDrop : MonoBehaviour, IDragHandler, IBeginDragHandler, IEndD
         }
         else
         {
-            imageAButtonRect.DOAnchorPos(originalPosition, 0.3f);
+            imageAButton.DOAnchorPos(originalPosition, 0.3f);
         }
     }
 
@@ -114,7 +112,7 @@ public class DragAndDrop : MonoBehaviour, IDragHandler, IBeginDragHandler, IEndD
 
     private bool CheckOverlap()
     {
-        Rect rectA = GetWorldRect(imageAButtonRect);
+        Rect rectA = GetWorldRect(imageAButton);
         Rect rectB = GetWorldRect(imageBButton);
         return rectA.Overlaps(rectB);
     }
@@ -131,7 +129,7 @@ public class DragAndDrop : MonoBehaviour, IDragHandler, IBeginDragHandler, IEndD
 
     public void ResetDragItem()
     {
-        imageAButtonRect.anchoredPosition = originalPosition;
+        imageAButton.anchoredPosition = originalPosition;
         dragItemCanvasGroup.alpha = 1f;
         dragItemCanvasGroup.blocksRaycasts = true;
     }

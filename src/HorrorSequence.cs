@@ -138,13 +138,10 @@ public class HorrorSequence : MonoBehaviour
 
     private void SafeDestroyPrevious(int index)
     {
-        if (_stages[index].targetImage != null)
+        Image prevImage = _stages[index].targetImage;
+        if (prevImage != null)
         {
-            Image prevImage = _stages[index].targetImage;
-            if (prevImage != null)
-            {
-                Destroy(prevImage.gameObject);
-            }
+            Destroy(prevImage.gameObject);
         }
     }
 

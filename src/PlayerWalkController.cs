@@ -459,18 +459,6 @@ public class PlayerWalkController : MonoBehaviour
         float turnPivotX = turnToRight ? 0 : 1;
         rect.pivot = new Vector2(turnPivotX, rect.pivot.y);
 
-
-        // newPosition is computed here but never applied to the transform.
-        Vector3 newPosition = transform.position;
-        if (turnToRight)
-        {
-            newPosition.x += rect.rect.width * (1 - turnPivotX) * transform.lossyScale.x;
-        }
-        else
-        {
-            newPosition.x -= rect.rect.width * turnPivotX * transform.lossyScale.x;
-        }
-
         // isTurning stays true until this tween completes, and HandleMovement ignores direction
         // input until then.
         transform.DOScaleX(turnToRight ? 1 : -1, turnDuration)

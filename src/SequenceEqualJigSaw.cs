@@ -62,8 +62,8 @@ public class SequenceEqualJigSaw : MonoBehaviour
         Vector2 tempPos2 = piece2Transform.anchoredPosition;
 
         //交换位置
-        piece1Transform.anchoredPosition = new Vector2(tempPos2.x, tempPos2.y);
-        piece2Transform.anchoredPosition = new Vector2(tempPos1.x, tempPos1.y);
+        piece1Transform.anchoredPosition = tempPos2;
+        piece2Transform.anchoredPosition = tempPos1;
 
         //使用 DOTween 添加移动动画 (from the old spots, since the positions are already swapped)
         piece1Transform.DOAnchorPos(tempPos2, 0.3f).From(tempPos1).SetEase(Ease.OutBack);
