@@ -319,14 +319,14 @@ public class BossFightController : MonoBehaviour
         if (errorText != null)
         {
             errorText.gameObject.SetActive(false);
-            errorText.color = new Color(1, 0, 0, 1);
+            errorText.color = Color.red;
         }
 
         // 初始化胜利图片
         if (victoryImage != null)
         {
             victoryImage.gameObject.SetActive(false);
-            victoryImage.color = new Color(1, 1, 1, 1);
+            victoryImage.color = Color.white;
         }
 
         // 隐藏Boss攻击特效
@@ -1006,7 +1006,7 @@ public class BossFightController : MonoBehaviour
         if (errorText != null)
         {
             errorText.gameObject.SetActive(true);
-            errorText.color = new Color(1, 0, 0, 1);
+            errorText.color = Color.red;
 
             if (!simplifyAnimations)
             {
@@ -1016,7 +1016,7 @@ public class BossFightController : MonoBehaviour
             yield return errorText.DOFade(0f, errorDisplayTime).WaitForCompletion();
 
             errorText.gameObject.SetActive(false);
-            errorText.color = new Color(1, 0, 0, 1);
+            errorText.color = Color.red;
         }
         else
         {

@@ -123,7 +123,7 @@ public class DragAndDrop : MonoBehaviour, IDragHandler, IBeginDragHandler, IEndD
         if (enableTargetChange && targetImageComponent != null && originalSprite != null)
         {
             targetImageComponent.sprite = originalSprite;
-            targetImageComponent.color = new Color(1, 1, 1, 1);
+            targetImageComponent.color = Color.white;
         }
     }
 

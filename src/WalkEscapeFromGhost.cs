@@ -192,7 +192,7 @@ public class WalkEscapeFromGhost : MonoBehaviour
         }
         if (ghostBlackScreen != null)
         {
-            ghostBlackScreen.color = new Color(0, 0, 0, 0);
+            ghostBlackScreen.color = Color.clear;
             ghostBlackScreen.gameObject.SetActive(false);
         }
 

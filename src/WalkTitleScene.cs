@@ -290,7 +290,7 @@ public class WalkTitleScene : MonoBehaviour
             titleBounceTimer += Time.deltaTime * titleBounceSpeedMultiplier * speedFactor;
             // Sine of timer times 2π completes one bob for every unit of timer. At multiplier 5
             // and full speed that is five bobs a second.
-            titleBounceValue = Mathf.Sin(titleBounceTimer * 3.1415926f * 2) * titleBounceHeight * speedFactor;
+            titleBounceValue = Mathf.Sin(titleBounceTimer * Mathf.PI * 2) * titleBounceHeight * speedFactor;
             transform.localPosition = new Vector3(
                 titleOriginalLocalPosition.x,
                 titleOriginalLocalPosition.y + titleBounceValue,
