@@ -16,14 +16,14 @@ public class ButtonFunctions : MonoBehaviour
         surveyButton.onClick.AddListener(OpenSurvey);
     }
 
-    // 功能1：跳转QQ群
+    // 跳转QQ群
     public void JoinQQGroup()
     {
 
         Application.OpenURL("https://social.example/studio");
     }
 
-    // 功能2：加愿望单
+    // 加愿望单
     public void AddToSteamWishlist()
     {
 

@@ -8,7 +8,6 @@ public class CountdownTimer : MonoBehaviour
     public float countdownTime = 5f;
     public Slider countdownSlider;
 
-    // 添加 UnityEvent
     public UnityEvent onFinished;
     public UnityEvent onTwentyPercentLeft;
 

@@ -286,7 +286,7 @@ public class EscapeGameController : MonoBehaviour
             PlaySound(failSound);
             // Starts after the fail image is activated, so the shake begins from the reset local
             // position.
-            FailImageEffect(); // 添加失败图片动画效果
+            FailImageEffect(); // 失败图片动画效果
             onGameFail?.Invoke();
         }
     }

@@ -5,7 +5,7 @@ using UnityEngine.UI;
 using UnityEngine.Events;
 using DG.Tweening;
 using TMPro;
-using UnityEngine.EventSystems; // 添加EventSystems命名空间引用
+using UnityEngine.EventSystems;
 using Random = UnityEngine.Random; // 明确引用UnityEngine的Random类
 
 /// <summary>

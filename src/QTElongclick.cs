@@ -34,7 +34,6 @@ public class QTElongclick : MonoBehaviour, IPointerDownHandler, IPointerUpHandle
     public int itemShakeVibrato = 10;
     public float itemShakeRandomness = 90f;
     
-    // 新增音效属性
     [Header("抖动音效")]
     public bool enableShakeSound = false;
     public AudioClip shakeSound;
@@ -172,7 +171,7 @@ public class QTElongclick : MonoBehaviour, IPointerDownHandler, IPointerUpHandle
         EndHold(true);
     }
 
-    // 新增音效管理方法
+    // 音效管理方法
     void StartShakeSound()
     {
         if (!enableShakeSound || shakeSound == null) return;
